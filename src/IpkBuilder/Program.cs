@@ -77,7 +77,7 @@ namespace IpkBuilder
             var controlFile = new PackageControlFileDescription(
                 options.PackageName, IpkPackageVersion.Deserialize(options.Version), new[] { options.Architecture },
                 description: "IPK Builder Demo package",
-                additionalAttributes: additionalAttributes);
+                attributes: additionalAttributes);
             // For example, package "demo", version 1.2.3 and architecture "x64" give
             // "demo_1.2.3_x64.ipk".
             var archiveName = $"{controlFile.Package}_{controlFile.Version}_{options.Architecture}.ipk";

@@ -27,7 +27,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         /// <param name="input">String to convert to a IpkPackagePriority.</param>
         /// <returns>A Non null IpkPackagePriority.  If input is a valid ipkPackagePriority return a valid enumerated value,
         /// otherwise throws an ArgumentException.</returns>
-        internal static IpkPackagePriority DeserializePriority(string input)
+        internal static IpkPackagePriority DeserializePriority(this string input)
         {
             // Null is rejected here. An empty string fails TryParse and reaches the
             // ArgumentException below.

@@ -82,6 +82,11 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         /// </summary>
         public const string LibArchiveRegularFileTypeConstant = "0100000";
 
+        /// <summary>
+        /// The directory level of /home/lvuser under the "." root, with the local separator.
+        /// </summary>
+        private static readonly string LvuserHomeLevel = Path.Combine(".", "home", "lvuser");
+
         #region Native Method Wrappers
 
         /// <summary>
@@ -440,13 +445,13 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                             string currentLevel = currentLevelBuilder.ToString();
                             if (!createdDirectoryPaths.Contains(currentLevel))
                             {
-                                // This is a literal comparison with backslashes and a leading ".",
+                                // The path is built with the local separator and a leading ".",
                                 // so it matches only paths built that way, such as when rootPath
                                 // is ".".
-                                if (currentLevel.StartsWith(".\\home\\lvuser"))
+                                if (currentLevel.StartsWith(LvuserHomeLevel))
                                 {
                                     // IPK packages expect /home/lvuser and everything under it to be owned by lvuser in the ni group.
-                                    if (currentLevel == ".\\home\\lvuser")
+                                    if (currentLevel == LvuserHomeLevel)
                                     {
                                         // But mind also that lvuser can write files, so add SGID on it and the rest of contents will respect all subsequent IPK installs to re-use it.
                                         CreateDirectoryArchiveEntry(archive, currentLevel, "2775", "lvuser", "ni");
@@ -742,7 +747,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                         // Exception per native result failure.
                         LibArchiveErrorException.CreateAndThrowException(
                             inArchive,
-                            typeof(NativeMethods).GetMethod("ArchiveReadNextHeader"));
+                            GetNativeMethodInfo("ArchiveReadNextHeader"));
                     }
 
                     ArchiveWriteHeader(outArchive, autoCleanPointer);
@@ -781,7 +786,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                 }
                 if (result < ArchiveOk)
                 {
-                    LibArchiveErrorException.CreateAndThrowException(inArchive, typeof(NativeMethods).GetMethod("ArchiveReadDataBlock"));
+                    LibArchiveErrorException.CreateAndThrowException(inArchive, GetNativeMethodInfo("ArchiveReadDataBlock"));
                 }
 
                 // The offset is passed through so that each block lands at its original position

@@ -11,6 +11,16 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
     static class NativeMethods
     {
         /// <summary>
+        /// Off Windows, "archive.dll" is loaded as Debian's libarchive13, libarchive.so.13, so the
+        /// DllImport lines below keep their Windows name.
+        /// </summary>
+        static NativeMethods()
+        {
+            NativeLibrary.SetDllImportResolver(typeof(NativeMethods).Assembly, (libraryName, assembly, searchPath) =>
+                libraryName == "archive.dll" && !OperatingSystem.IsWindows() ? NativeLibrary.Load("libarchive.so.13") : IntPtr.Zero);
+        }
+
+        /// <summary>
         /// Write-side order matters: create, add the filter, set the format, then open the file;
         /// filter and format settings must precede the open.
         /// </summary>
