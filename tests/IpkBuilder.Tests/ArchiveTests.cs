@@ -31,9 +31,9 @@ namespace IpkBuilder.Tests
             IpkPackageManager.BuildIpkPackage(fromFolder, ready, data());
 
             Assert.StartsWith("Package: tool\nVersion: 2.0\nArchitecture: all\n", ControlText(fromDescription));
-            Assert.Equal(new[] { "./", "./control", "./prerm" }, List(Path.Combine(Extract(withScripts), "control.tar.gz")).Keys.OrderBy(key => key, StringComparer.Ordinal));
+            Assert.Equal(new[] { "./", "./control", "./prerm" }, ListMember(withScripts, "control.tar.gz").Keys.OrderBy(key => key, StringComparer.Ordinal));
             Assert.Equal("Package: ready\n", ControlText(fromFolder));
-            Assert.Equal("root - root - 755", List(Path.Combine(Extract(fromFolder), "data.tar.gz"))["./usr/bin/tool.sh"]);
+            Assert.Equal("root - root - 755", ListMember(fromFolder, "data.tar.gz")["./usr/bin/tool.sh"]);
             Assert.Throws<FileNotFoundException>(() => IpkPackageManager.BuildIpkPackage(Path.Combine(Root, "d.ipk"), Path.Combine(Root, "data"), data()));
             Assert.False(File.Exists(Path.Combine(Root, "d.ipk")));
         }

@@ -58,6 +58,11 @@ namespace IpkBuilder.Tests
             return folder;
         }
 
+        protected Dictionary<string, string> ListMember(string ipk, string member)
+        {
+            return List(Path.Combine(Extract(ipk), member));
+        }
+
         protected string ControlText(string ipk)
         {
             return File.ReadAllText(Path.Combine(Extract(Path.Combine(Extract(ipk), "control.tar.gz")), "control"));

@@ -49,7 +49,7 @@ namespace IpkBuilder.Tests
             var result = RunProgram("-p", _app, single, "-n", "demo", "-v", "1.2.3", "-a", "x64");
 
             Assert.Equal(0, result.ExitCode);
-            var data = List(Path.Combine(Extract(PackageNextToData), "data.tar.gz"));
+            var data = ListMember(PackageNextToData, "data.tar.gz");
             Assert.Contains("./notes.txt", data.Keys);
             Assert.Contains("./app/bin/run.sh", data.Keys);
         }
@@ -74,7 +74,7 @@ namespace IpkBuilder.Tests
             var result = RunProgram("-p", _app, "-n", "demo", "-v", "1.2.3", "-a", "x64", "-c", Path.Combine(Root, "scripts"));
 
             Assert.Equal(0, result.ExitCode);
-            var control = List(Path.Combine(Extract(PackageNextToData), "control.tar.gz"));
+            var control = ListMember(PackageNextToData, "control.tar.gz");
             Assert.Contains("./control", control.Keys);
             Assert.Contains("./postinst", control.Keys);
         }
@@ -126,7 +126,7 @@ namespace IpkBuilder.Tests
             var result = RunProgram("-p", Path.Combine(Root, "stage", "home"), "-n", "demo", "-v", "1.2.3", "-a", "x64");
 
             Assert.Equal(0, result.ExitCode);
-            var data = List(Path.Combine(Extract(PackageNextToData), "data.tar.gz"));
+            var data = ListMember(PackageNextToData, "data.tar.gz");
             Assert.Equal("root - root - 775", data["./home/"]);
             Assert.Equal("lvuser - ni - 2775", data["./home/lvuser/"]);
             Assert.Equal("lvuser - ni - 775", data["./home/lvuser/app/"]);
