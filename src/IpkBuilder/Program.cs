@@ -91,9 +91,8 @@ namespace IpkBuilder
                 if (fileAttributes.HasFlag(FileAttributes.Directory))
                 {
                     // To minimize frustration, archive as a folder if the target is a directory.
-                    var lastFolderName = Path.GetFileName(dataPath);
-                    // A path ending in a separator yields an empty folder name from
-                    // Path.GetFileName.
+                    // A trailing separator is dropped first, so "stage/app/" still names "app".
+                    var lastFolderName = Path.GetFileName(Path.TrimEndingDirectorySeparator(dataPath));
                     archiveDataMembers.AddRange(IpkPackageManager.CreateArchiveDataMembersFromSourceFolder(dataPath, lastFolderName));
                 }
                 else
@@ -106,7 +105,7 @@ namespace IpkBuilder
                 if (string.IsNullOrEmpty(options.OutputPath))
                 {
                     // Put it in the same directory as the data.
-                    options.OutputPath = Path.GetDirectoryName(dataPath);
+                    options.OutputPath = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(dataPath));
                 }
             }
 

@@ -409,7 +409,7 @@ namespace NationalInstruments
         /// <param name="valueName">Name of the passed in object that is being verified.</param>
         public static void VerifyValueIsNotNullOrContainsNull<T>(this IEnumerable<T> value, string valueName) where T : class
         {
-            value.VerifyArgumentIsNotNull(valueName);
+            value.VerifyValueIsNotNull(valueName);
             if (value.Any(element => (element == null)))
                 throw new InvalidOperationException(String.Format(CultureInfo.InvariantCulture, "Elements in {0} should not be null", valueName));
         }

@@ -19,22 +19,23 @@ namespace IpkBuilder.Tests
         {
             // CreateArchive roots each member in place, so every build gets members of its own.
             var tool = WriteFile("data/tool.sh", "echo");
-            Func<ArchiveDataMember[]> data = () => new[] { new ArchiveDataMember(tool, "usr/bin", "root", "root", "0755") };
+            Func<string, ArchiveDataMember[]> data = destination => new[] { new ArchiveDataMember(tool, destination, "root", "root", "0755") };
             WriteFile("scripts/prerm", "#!/bin/sh\n");
             var ready = Path.GetDirectoryName(WriteFile("ready/control", "Package: ready\n"));
             var fromDescription = Path.Combine(Root, "a.ipk");
             var withScripts = Path.Combine(Root, "b.ipk");
             var fromFolder = Path.Combine(Root, "c.ipk");
 
-            IpkPackageManager.BuildIpkPackage(fromDescription, Description(), data());
-            IpkPackageManager.BuildIpkPackage(withScripts, Description(), Path.Combine(Root, "scripts"), data());
-            IpkPackageManager.BuildIpkPackage(fromFolder, ready, data());
+            IpkPackageManager.BuildIpkPackage(fromDescription, Description(), data("usr/bin"));
+            IpkPackageManager.BuildIpkPackage(withScripts, Description(), Path.Combine(Root, "scripts"), data("/usr/bin"));
+            IpkPackageManager.BuildIpkPackage(fromFolder, ready, data("usr/bin"));
 
             Assert.StartsWith("Package: tool\nVersion: 2.0\nArchitecture: all\n", ControlText(fromDescription));
             Assert.Equal(new[] { "./", "./control", "./prerm" }, ListMember(withScripts, "control.tar.gz").Keys.OrderBy(key => key, StringComparer.Ordinal));
             Assert.Equal("Package: ready\n", ControlText(fromFolder));
             Assert.Equal("root - root - 755", ListMember(fromFolder, "data.tar.gz")["./usr/bin/tool.sh"]);
-            Assert.Throws<FileNotFoundException>(() => IpkPackageManager.BuildIpkPackage(Path.Combine(Root, "d.ipk"), Path.Combine(Root, "data"), data()));
+            Assert.Equal(ListMember(fromFolder, "data.tar.gz").Keys, ListMember(withScripts, "data.tar.gz").Keys);
+            Assert.Throws<FileNotFoundException>(() => IpkPackageManager.BuildIpkPackage(Path.Combine(Root, "d.ipk"), Path.Combine(Root, "data"), data("usr/bin")));
             Assert.False(File.Exists(Path.Combine(Root, "d.ipk")));
         }
 

@@ -21,10 +21,12 @@ namespace IpkBuilder.Tests
 
         private string PackageNextToData => Path.Combine(Root, "stage", "demo_1.2.3_x64.ipk");
 
-        [Fact]
-        public void DataFolder_BuildsPackageNextToTheData()
+        [Theory]
+        [InlineData("")]
+        [InlineData("/")]
+        public void DataFolder_BuildsPackageNextToTheData(string trailingSeparator)
         {
-            var result = RunProgram("-p", _app, "-n", "demo", "-v", "1.2.3", "-a", "x64");
+            var result = RunProgram("-p", _app + trailingSeparator, "-n", "demo", "-v", "1.2.3", "-a", "x64");
 
             Assert.Equal(0, result.ExitCode);
             Assert.Equal($"Creating demo_1.2.3_x64.ipk...\nCreated {PackageNextToData}\n", result.Output);

@@ -66,7 +66,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         public ArchiveDataMember(string filePath, string targetDestinationDirectory, string fileOwner, string fileGroup, string filePermissions)
         {
             _filePath = filePath;
-            _targetDestinationDirectory = targetDestinationDirectory;
+            TargetDestinationDirectory = targetDestinationDirectory;
             FileOwner = fileOwner;
             FileGroup = fileGroup;
             FilePermissions = filePermissions;

@@ -392,7 +392,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         /// </exception>
         public static void CreateArchive(string destinationPath, IEnumerable<ArchiveDataMember> archiveDataMembers, ArchiveType archiveType, string rootPath)
         {
-            Verifier.VerifyArgumentIsNotNullOrEmpty(destinationPath, destinationPath);
+            Verifier.VerifyArgumentIsNotNullOrEmpty(destinationPath, nameof(destinationPath));
             // Disposing the holder runs ArchiveWriteCleanup, so the archive is finished and
             // released even when adding an entry throws.
             using (var archiveHolder = IntPtrHolder.StartArchiveWrite())
@@ -774,7 +774,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
             // The data pointer points into memory owned by libarchive and is valid only until the
             // next read call; it is not freed here.
             IntPtr autoCleanPointer = new IntPtr();
-            uint dataBufferSize = 0;
+            UIntPtr dataBufferSize = UIntPtr.Zero;
             long dataBufferOffset = 0;
 
             while (true)
@@ -791,7 +791,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
 
                 // The offset is passed through so that each block lands at its original position
                 // in the output file.
-                ArchiveWriteDataBlock(outArchive, autoCleanPointer, dataBufferSize, dataBufferOffset);
+                ArchiveWriteDataBlock(outArchive, autoCleanPointer, (uint)dataBufferSize, dataBufferOffset);
             }
         }
 

@@ -178,7 +178,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         /// the data must be consumed before the next read call.
         /// </summary>
         [DllImport("archive.dll", EntryPoint = "archive_read_data_block", CallingConvention = CallingConvention.Cdecl)]
-        internal static extern int ArchiveReadDataBlock(IntPtr archive, ref IntPtr buffer, ref uint size, ref long offset);
+        internal static extern int ArchiveReadDataBlock(IntPtr archive, ref IntPtr buffer, ref UIntPtr size, ref long offset);
 
         [DllImport("archive.dll", EntryPoint = "archive_write_data_block", CallingConvention = CallingConvention.Cdecl)]
         internal static extern int ArchiveWriteDataBlock(IntPtr archive, IntPtr buffer, uint size, long offset);
