@@ -98,7 +98,7 @@ namespace IpkBuilder
                 else
                 {
                     // A single file is added with an empty target destination directory.
-                    archiveDataMembers.Add(new ArchiveDataMember(dataPath, string.Empty, "root", "root", "0775"));
+                    archiveDataMembers.Add(new ArchiveDataMember(dataPath, string.Empty, PackageConstants.DefaultArchiveFileUserName, PackageConstants.DefaultArchiveFileGroup, PackageConstants.DefaultArchiveFilePermissions));
                 }
 
                 // If the output path was not overridden...

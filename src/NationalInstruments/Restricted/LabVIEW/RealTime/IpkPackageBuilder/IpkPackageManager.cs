@@ -109,9 +109,9 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                     var archiveMembers = new[]
                     {
                         // Order is relevant.
-                        new ArchiveDataMember(debianPath, string.Empty, "root", "root", "0775"),
-                        new ArchiveDataMember(controlTarGzPath, string.Empty, "root", "root", "0775"),
-                        new ArchiveDataMember(dataTarGzPath, string.Empty, "root", "root", "0775"),
+                        new ArchiveDataMember(debianPath, string.Empty, PackageConstants.DefaultArchiveFileUserName, PackageConstants.DefaultArchiveFileGroup, PackageConstants.DefaultArchiveFilePermissions),
+                        new ArchiveDataMember(controlTarGzPath, string.Empty, PackageConstants.DefaultArchiveFileUserName, PackageConstants.DefaultArchiveFileGroup, PackageConstants.DefaultArchiveFilePermissions),
+                        new ArchiveDataMember(dataTarGzPath, string.Empty, PackageConstants.DefaultArchiveFileUserName, PackageConstants.DefaultArchiveFileGroup, PackageConstants.DefaultArchiveFilePermissions),
                     };
 
                     // The ar members are placed with no directory prefix, so each one appears only
@@ -135,14 +135,14 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         public static IEnumerable<ArchiveDataMember> CreateArchiveDataMembersFromSourceFolder(
             string sourcePath)
         {
-            return CreateArchiveDataMembersFromSourceFolder(sourcePath, "root", "root", "0775");
+            return CreateArchiveDataMembersFromSourceFolder(sourcePath, PackageConstants.DefaultArchiveFileUserName, PackageConstants.DefaultArchiveFileGroup, PackageConstants.DefaultArchiveFilePermissions);
         }
 
         public static IEnumerable<ArchiveDataMember> CreateArchiveDataMembersFromSourceFolder(
             string sourcePath,
             string destinationDirectory)
         {
-            return CreateArchiveDataMembersFromSourceFolder(sourcePath, "root", "root", "0775", destinationDirectory);
+            return CreateArchiveDataMembersFromSourceFolder(sourcePath, PackageConstants.DefaultArchiveFileUserName, PackageConstants.DefaultArchiveFileGroup, PackageConstants.DefaultArchiveFilePermissions, destinationDirectory);
         }
 
         /// <summary>

@@ -459,13 +459,13 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                                     else
                                     {
                                         // Everything under /home/lvuser is expected to have owning lvuser owner and ni group specifier, and 775 directory permission to follow the system norm.
-                                        CreateDirectoryArchiveEntry(archive, currentLevel, "0775", "lvuser", "ni");
+                                        CreateDirectoryArchiveEntry(archive, currentLevel, PackageConstants.DefaultArchiveDirectoryPermissions, "lvuser", "ni");
                                     }
                                 }
                                 else
                                 {
                                     // Honor the FileOwner/FileGroup specifiers for when the IPK package creator has selected some custom location.
-                                    CreateDirectoryArchiveEntry(archive, currentLevel, "0775", archiveDataMember.FileOwner, archiveDataMember.FileGroup);
+                                    CreateDirectoryArchiveEntry(archive, currentLevel, PackageConstants.DefaultArchiveDirectoryPermissions, archiveDataMember.FileOwner, archiveDataMember.FileGroup);
                                 }
                                 // The path is recorded only after its entry is written; if writing
                                 // throws, the path is not marked as created.
