@@ -42,7 +42,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         {
             ValidateValueNotNull(packageName);
 
-            return ValidateAsPackageNameCore(packageName, "Package");
+            return ValidateAsPackageNameCore(packageName, IpkPackageControlFileFieldNames.Package);
         }
 
         /// <summary>

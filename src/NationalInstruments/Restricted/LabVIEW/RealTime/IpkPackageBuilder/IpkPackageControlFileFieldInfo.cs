@@ -30,26 +30,26 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
             return new[]
             {
                 // Required fields.
-                IpkPackageControlFileField.CreateMandatory("Package", package => package.Package, (package, value) => package.Package = value),
-                IpkPackageControlFileField.CreateMandatory("Version", package => package.Version.ToString(), (package, value) => package.Version = IpkPackageVersion.Deserialize(value)),
-                IpkPackageControlFileField.CreateMandatory("Architecture", package => GenerateString(package.Architecture), (package, value) => package.Architecture = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateMandatory("Maintainer", package => package.Maintainer.ToString(), (package, value) => package.Maintainer = MaintainerIdentifier.Deserialize(value)),
-                IpkPackageControlFileField.CreateMandatory("Description", package => package.Description, (package, value) => package.Description = value),
-                IpkPackageControlFileField.CreateMandatory("Section", package => package.Section, (package, value) => package.Section = value),
-                IpkPackageControlFileField.CreateMandatory("Priority", package => package.Priority.ToPriorityString(), (package, value) => package.Priority = value.DeserializePriority()),
-                IpkPackageControlFileField.CreateMandatory("Source", package => package.Source, (package, value) => package.Source = value),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Package, package => package.Package, (package, value) => package.Package = value),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Version, package => package.Version.ToString(), (package, value) => package.Version = IpkPackageVersion.Deserialize(value)),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Architecture, package => GenerateString(package.Architecture), (package, value) => package.Architecture = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Maintainer, package => package.Maintainer.ToString(), (package, value) => package.Maintainer = MaintainerIdentifier.Deserialize(value)),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Description, package => package.Description, (package, value) => package.Description = value),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Section, package => package.Section, (package, value) => package.Section = value),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Priority, package => package.Priority.ToPriorityString(), (package, value) => package.Priority = value.DeserializePriority()),
+                IpkPackageControlFileField.CreateMandatory(IpkPackageControlFileFieldNames.Source, package => package.Source, (package, value) => package.Source = value),
 
                 // Optional fields.
-                IpkPackageControlFileField.CreateOptional("Homepage", package => package.Homepage, (package, value) => package.Homepage = value),
-                IpkPackageControlFileField.CreateOptional("Depends", package => GenerateString(package.Depends), (package, value) => package.Depends = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Recommends", package => GenerateString(package.Recommends), (package, value) => package.Recommends = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Suggests", package => GenerateString(package.Suggests), (package, value) => package.Suggests = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Enhance", package => GenerateString(package.Enhances), (package, value) => package.Enhances = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Provides", package => GenerateString(package.Provides), (package, value) => package.Provides = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Conflicts", package => GenerateString(package.Conflicts), (package, value) => package.Conflicts = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Breaks", package => GenerateString(package.Breaks), (package, value) => package.Breaks = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Replaces", package => GenerateString(package.Replaces), (package, value) => package.Replaces = ParseListOfStrings(value)),
-                IpkPackageControlFileField.CreateOptional("Essential", package => GenerateString(package.Essential), (package, value) => package.Essential = ParseBool(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Homepage, package => package.Homepage, (package, value) => package.Homepage = value),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Depends, package => GenerateString(package.Depends), (package, value) => package.Depends = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Recommends, package => GenerateString(package.Recommends), (package, value) => package.Recommends = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Suggests, package => GenerateString(package.Suggests), (package, value) => package.Suggests = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Enhance, package => GenerateString(package.Enhances), (package, value) => package.Enhances = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Provides, package => GenerateString(package.Provides), (package, value) => package.Provides = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Conflicts, package => GenerateString(package.Conflicts), (package, value) => package.Conflicts = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Breaks, package => GenerateString(package.Breaks), (package, value) => package.Breaks = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Replaces, package => GenerateString(package.Replaces), (package, value) => package.Replaces = ParseListOfStrings(value)),
+                IpkPackageControlFileField.CreateOptional(IpkPackageControlFileFieldNames.Essential, package => GenerateString(package.Essential), (package, value) => package.Essential = ParseBool(value)),
             };
         }
 

@@ -124,7 +124,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         public IEnumerable<string> Architecture
         {
             get { return _architecture; }
-            set { _architecture = IpkPackageControlFileFieldHelpers.StrictValidateStringValues(value, "Architecture"); }
+            set { _architecture = IpkPackageControlFileFieldHelpers.StrictValidateStringValues(value, IpkPackageControlFileFieldNames.Architecture); }
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         public string Section
         {
             get { return _section; }
-            set { _section = IpkPackageControlFileFieldHelpers.StrictValidateStringValue(value, "Section"); }
+            set { _section = IpkPackageControlFileFieldHelpers.StrictValidateStringValue(value, IpkPackageControlFileFieldNames.Section); }
         }
 
         /// <summary>
