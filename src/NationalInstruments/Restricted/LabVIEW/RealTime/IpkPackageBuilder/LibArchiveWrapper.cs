@@ -610,9 +610,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         {
             using (var fileStream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read))
             {
-                // The buffer size is 0x2000, which is 8192 bytes; the constant is used here only
-                // as a size.
-                var buffer = new byte[ArchiveExtractMacMetadata];
+                var buffer = new byte[8192];
                 int count;
                 do
                 {
@@ -672,16 +670,16 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                 // 10240 is the read block size in bytes.
                 ArchiveReadOpenFileName(inArchive, filePath, 10240);
 
-                IntPtr autoCleanPointer = new IntPtr();
+                IntPtr archiveEntry = new IntPtr();
                 // The loop stops on any result other than ArchiveOk, including EOF and warnings,
                 // without throwing; entries after a warning are not listed.
-                while (NativeMethods.ArchiveReadNextHeader(inArchive, ref autoCleanPointer) == ArchiveOk)
+                while (NativeMethods.ArchiveReadNextHeader(inArchive, ref archiveEntry) == ArchiveOk)
                 {
                     // Get the full path of the file, it's user name, group name, and permission level.
-                    var outpath = Marshal.PtrToStringAnsi(NativeMethods.ArchiveEntryPathName(autoCleanPointer));
-                    var owner = Marshal.PtrToStringAnsi(NativeMethods.ArchiveEntryUName(autoCleanPointer));
-                    var fileGroup = Marshal.PtrToStringAnsi(NativeMethods.ArchiveEntryGName(autoCleanPointer));
-                    var fileMode = NativeMethods.ArchiveEntryPerm(autoCleanPointer);
+                    var outpath = Marshal.PtrToStringAnsi(NativeMethods.ArchiveEntryPathName(archiveEntry));
+                    var owner = Marshal.PtrToStringAnsi(NativeMethods.ArchiveEntryUName(archiveEntry));
+                    var fileGroup = Marshal.PtrToStringAnsi(NativeMethods.ArchiveEntryGName(archiveEntry));
+                    var fileMode = NativeMethods.ArchiveEntryPerm(archiveEntry);
                     // A later entry with the same path overwrites an earlier one. A value looks
                     // like "lvuser - ni - 775", with the mode in octal.
                     contents[outpath] = owner + " - " + fileGroup + " - " + Convert.ToString(fileMode, 8);
@@ -730,11 +728,11 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                 ArchiveReadOpenFileName(inArchive, filePath, 10240);
 
                 // Iterate through all entries in the archive.
-                IntPtr autoCleanPointer = new IntPtr();
+                IntPtr archiveEntry = new IntPtr();
                 while (true)
                 {
                     // Read the next archive header.
-                    var result = NativeMethods.ArchiveReadNextHeader(inArchive, ref autoCleanPointer);
+                    var result = NativeMethods.ArchiveReadNextHeader(inArchive, ref archiveEntry);
                     // ArchiveEof (1) is the normal end of the archive.
                     if (result == ArchiveEof)
                     {
@@ -750,10 +748,10 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
                             GetNativeMethodInfo("ArchiveReadNextHeader"));
                     }
 
-                    ArchiveWriteHeader(outArchive, autoCleanPointer);
+                    ArchiveWriteHeader(outArchive, archiveEntry);
 
                     // If the entry holds data, copy the data over.
-                    if (NativeMethods.ArchiveEntrySize(autoCleanPointer) > 0)
+                    if (NativeMethods.ArchiveEntrySize(archiveEntry) > 0)
                     {
                         CopyData(inArchive, outArchive);
                     }
@@ -773,13 +771,13 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
         {
             // The data pointer points into memory owned by libarchive and is valid only until the
             // next read call; it is not freed here.
-            IntPtr autoCleanPointer = new IntPtr();
+            IntPtr dataBuffer = new IntPtr();
             UIntPtr dataBufferSize = UIntPtr.Zero;
             long dataBufferOffset = 0;
 
             while (true)
             {
-                var result = NativeMethods.ArchiveReadDataBlock(inArchive, ref autoCleanPointer, ref dataBufferSize, ref dataBufferOffset);
+                var result = NativeMethods.ArchiveReadDataBlock(inArchive, ref dataBuffer, ref dataBufferSize, ref dataBufferOffset);
                 if (result == ArchiveEof)
                 {
                     return;
@@ -791,7 +789,7 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
 
                 // The offset is passed through so that each block lands at its original position
                 // in the output file.
-                ArchiveWriteDataBlock(outArchive, autoCleanPointer, (uint)dataBufferSize, dataBufferOffset);
+                ArchiveWriteDataBlock(outArchive, dataBuffer, (uint)dataBufferSize, dataBufferOffset);
             }
         }
 
