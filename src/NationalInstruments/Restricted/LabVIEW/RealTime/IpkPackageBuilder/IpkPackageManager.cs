@@ -43,8 +43,8 @@ namespace NationalInstruments.Restricted.LabVIEW.RealTime.IpkPackageBuilder
             {
                 if (!string.IsNullOrEmpty(controlPath))
                 {
-                    var controlDataDirectories = Directory.GetFiles(controlPath);
-                    foreach (var dataFile in controlDataDirectories)
+                    var controlDataFiles = Directory.GetFiles(controlPath);
+                    foreach (var dataFile in controlDataFiles)
                     {
                         // Only top-level files are copied, and subfolders are ignored. File.Copy
                         // does not overwrite, so two source files with the same name would throw.
